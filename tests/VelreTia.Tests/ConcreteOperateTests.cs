@@ -71,7 +71,7 @@ namespace VelreTia.Tests
                 }
 
                 // A negative angle also flips the direction flag, so -90 turns the same way as 90.
-                var list = RotateList[c](new List<Grid> { absolute, relative }, true, location, reference, -90);
+                var list = RotateList[c](new List<Grid> { absolute }, true, location, reference, -90);
                 AssertGrid(unrounded, list.Item1[0]);
                 AssertGrid(rounded, list.Item2[0]);
                 list = RotateList[c](new List<Grid> { relative }, false, location, reference, -90);
