@@ -46,8 +46,8 @@ namespace VelreTia
             rotateTheta = DegreeToRadian(rotateTheta);
             Vector<double>[,] tmpInputData = null;
 
-            // Absolute input is first turned into relative input. GetRelativeCoordinate adds the
-            // position vector to each point, and cells marked (-1, -1) pass through unchanged.
+            // Absolute input is first turned into relative input. GetRelativeCoordinate subtracts
+            // the position vector from each point, and cells marked (-1, -1) pass through unchanged.
             tmpInputData = isInputCoordinateAbsolute ? GetRelativeCoordinate(inputCoordinate, locationCoordinate) : inputCoordinate;
 
 
@@ -56,10 +56,11 @@ namespace VelreTia
                 // Both results come from the same relative input. The first result keeps the
                 // fractional positions; the second rounds each point to whole pixels, with halves
                 // rounded away from zero.
-                Vector<double>[,] rotateOutputCoordinate1 = GetRotateCoordinateForMatrix2(tmpInputData, rotateReferenceCoordinate, rotateTheta, rotateTheta < 0);
-                // The direction flag is true only for negative angles, so the sign of the angle
-                // picks the matrix form used in GetRotateCoordinate.
-                Vector<double>[,] rotateOutputCoordinate = GetRotateCoordinateForMatrix(tmpInputData, rotateReferenceCoordinate, rotateTheta, rotateTheta < 0);
+                Vector<double>[,] rotateOutputCoordinate1 = GetRotateCoordinateForMatrix2(tmpInputData, rotateReferenceCoordinate, Math.Abs(rotateTheta), rotateTheta < 0);
+                // The angle is passed as its absolute value and the direction flag is true only
+                // for negative angles, so the sign of the angle picks the matrix form used in
+                // GetRotateCoordinate and -90 turns the other way from 90.
+                Vector<double>[,] rotateOutputCoordinate = GetRotateCoordinateForMatrix(tmpInputData, rotateReferenceCoordinate, Math.Abs(rotateTheta), rotateTheta < 0);
                 return new Tuple<Vector<double>[,], Vector<double>[,]>(rotateOutputCoordinate1, rotateOutputCoordinate);
             }
             catch (Exception e)
@@ -115,8 +116,8 @@ namespace VelreTia
                 {
                     // Both lists are filled in step, so index i refers to the same input grid in
                     // each.
-                    validRotateCoordinate.Add(GetRotateCoordinateForMatrix(tmpInputData[i], rotateReferenceCoordinate, rotateTheta, rotateTheta < 0));
-                    coordinateFormMatrix.Add(GetRotateCoordinateForMatrix2(tmpInputData[i], rotateReferenceCoordinate,  rotateTheta, rotateTheta < 0));
+                    validRotateCoordinate.Add(GetRotateCoordinateForMatrix(tmpInputData[i], rotateReferenceCoordinate, Math.Abs(rotateTheta), rotateTheta < 0));
+                    coordinateFormMatrix.Add(GetRotateCoordinateForMatrix2(tmpInputData[i], rotateReferenceCoordinate,  Math.Abs(rotateTheta), rotateTheta < 0));
                 }
 
                 // The tuple order is the unrounded list first and the rounded list second,
@@ -328,9 +329,9 @@ namespace VelreTia
                             continue;
                         }
                     }
-                    // Adds the location vector. GetAbsoluteCoordinate subtracts it, so the two
+                    // Subtracts the location vector. GetAbsoluteCoordinate adds it, so the two
                     // methods undo each other for cells that are not empty.
-                    outData[i, j] = inputCoordinate[i, j] + locationCoordinate;
+                    outData[i, j] = inputCoordinate[i, j] - locationCoordinate;
                 }
             }
 
@@ -358,9 +359,9 @@ namespace VelreTia
                             continue;
                         }
                     }
-                    // Subtracts the location vector, which reverses the addition done in
+                    // Adds the location vector, which reverses the subtraction done in
                     // GetRelativeCoordinate.
-                    outData[i, j] = inputCoordinate[i, j] - locationCoordinate;
+                    outData[i, j] = inputCoordinate[i, j] + locationCoordinate;
                 }
             }
 
@@ -394,9 +395,8 @@ namespace VelreTia
 
             try
             {
-                // The single-grid overload uses the absolute value of the angle. The list overload
-                // below passes the signed angle, so a negative angle gives a different result
-                // there.
+                // The single-grid overload uses the absolute value of the angle, as the list
+                // overload below does, so a negative angle mirrors like a positive one.
                 Vector<double>[,] mirrorOutputCoordinate1 = GetMirrorCoordinateForMatrix2(tmpInputData, mirrorReferenceCoordinate, Math.Abs(mirrorTheta));
                 Vector<double>[,] mirrorOutputCoordinate = GetMirrorCoordinateForMatrix(tmpInputData, mirrorReferenceCoordinate, Math.Abs(mirrorTheta));
                 return new Tuple<Vector<double>[,], Vector<double>[,]>(mirrorOutputCoordinate1, mirrorOutputCoordinate);
@@ -441,8 +441,8 @@ namespace VelreTia
                 {
                     // Each grid is transformed twice. The unrounded result goes in the first item
                     // of the tuple, and the rounded result goes in the second.
-                    validRotateCoordinate.Add(GetMirrorCoordinateForMatrix(tmpInputData[i], mirrorReferenceCoordinate, mirrorTheta));
-                    coordinateFormMatrix.Add(GetMirrorCoordinateForMatrix2(tmpInputData[i], mirrorReferenceCoordinate, mirrorTheta));
+                    validRotateCoordinate.Add(GetMirrorCoordinateForMatrix(tmpInputData[i], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
+                    coordinateFormMatrix.Add(GetMirrorCoordinateForMatrix2(tmpInputData[i], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
                 }
 
                 return new Tuple<List<Vector<double>[,]>, List<Vector<double>[,]>>(coordinateFormMatrix, validRotateCoordinate);

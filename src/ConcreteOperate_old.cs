@@ -62,8 +62,8 @@ namespace VelreTia
             {
                 // Item1 of the result holds the unrounded points and Item2 the points rounded to
                 // integers. Both are computed from the same relative grid.
-                var basicRotateCoordinateInfo = GetRotateCoordinateForMatrix2(inputCoordinateRelative, rotateReferenceCoordinate, rotateTheta, rotateTheta < 0);
-                var basicRotateCoordinateInfo2 = GetRotateCoordinateForMatrix(inputCoordinateRelative, rotateReferenceCoordinate, rotateTheta, rotateTheta < 0);
+                var basicRotateCoordinateInfo = GetRotateCoordinateForMatrix2(inputCoordinateRelative, rotateReferenceCoordinate, Math.Abs(rotateTheta), rotateTheta < 0);
+                var basicRotateCoordinateInfo2 = GetRotateCoordinateForMatrix(inputCoordinateRelative, rotateReferenceCoordinate, Math.Abs(rotateTheta), rotateTheta < 0);
                 return new Tuple<MCoordinate[,], MCoordinate[,]>(basicRotateCoordinateInfo,  basicRotateCoordinateInfo2);
             }
             catch (Exception ex)
@@ -107,8 +107,8 @@ namespace VelreTia
                 {
                     // Both result lists receive one entry per input grid in input order, so index
                     // k of each list matches input grid k.
-                    basicRotateCoordinateInfo2.Add(GetRotateCoordinateForMatrix(inputCoordinateRelative[dictIndex], rotateReferenceCoordinate, rotateTheta, rotateTheta < 0));
-                    basicRotateCoordinateInfo.Add(GetRotateCoordinateForMatrix2(inputCoordinateRelative[dictIndex], rotateReferenceCoordinate, rotateTheta, rotateTheta < 0));
+                    basicRotateCoordinateInfo2.Add(GetRotateCoordinateForMatrix(inputCoordinateRelative[dictIndex], rotateReferenceCoordinate, Math.Abs(rotateTheta), rotateTheta < 0));
+                    basicRotateCoordinateInfo.Add(GetRotateCoordinateForMatrix2(inputCoordinateRelative[dictIndex], rotateReferenceCoordinate, Math.Abs(rotateTheta), rotateTheta < 0));
                 }
                 return new Tuple<List<MCoordinate[,]>, List<MCoordinate[,]>>(basicRotateCoordinateInfo, basicRotateCoordinateInfo2);
             }
@@ -296,9 +296,9 @@ namespace VelreTia
                     // shifted.
                     if (!inputCoordinate[dictIndex, palceIndex][0].Equals(-1) || !inputCoordinate[dictIndex, palceIndex][1].Equals(-1))
                     {
-                        // Adds the location to each point, so GetAbsoluteCoordinate, which
-                        // subtracts it, undoes this step for every non-empty cell.
-                        relativeRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex] + locationCoordinate;
+                        // Subtracts the location from each point, so GetAbsoluteCoordinate, which
+                        // adds it, undoes this step for every non-empty cell.
+                        relativeRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex] - locationCoordinate;
                     }
                     else
                     {
@@ -325,8 +325,8 @@ namespace VelreTia
                     }
                     else
                     {
-                        // Example: the point (12,7) with location (10,5) becomes (2,2).
-                        relativeRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex] - locationCoordinate;
+                        // Example: the point (2,2) with location (10,5) becomes (12,7).
+                        relativeRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex] + locationCoordinate;
                     }
                 }
             }
@@ -407,10 +407,10 @@ namespace VelreTia
                 List<MCoordinate[,]> temp2 = new List<MCoordinate[,]>();
                 for (int dictIndex = 0; dictIndex < inputCoordinateRelative.Count; dictIndex++)
                 {
-                    // The angle is passed with its sign here, and each result list keeps the input
-                    // order.
-                    temp2.Add(GetMirrorCoordinateForMatrix(inputCoordinateRelative[dictIndex], mirrorReferenceCoordinate, mirrorTheta));
-                    temp1.Add(GetMirrorCoordinateForMatrix2(inputCoordinateRelative[dictIndex], mirrorReferenceCoordinate, mirrorTheta));
+                    // The absolute value of the angle is passed, as in the single-grid overload, and
+                    // each result list keeps the input order.
+                    temp2.Add(GetMirrorCoordinateForMatrix(inputCoordinateRelative[dictIndex], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
+                    temp1.Add(GetMirrorCoordinateForMatrix2(inputCoordinateRelative[dictIndex], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
                 }
                 return new Tuple<List<MCoordinate[,]>, List<MCoordinate[,]>>(temp1, temp2);
             }

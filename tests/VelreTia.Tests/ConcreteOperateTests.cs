@@ -55,9 +55,10 @@ namespace VelreTia.Tests
         public void RotateKeepsFractionsInItem1AndRoundsHalvesAwayFromZeroInItem2()
         {
             // Relative (2,0) and (1,3) about (0,0.5) by 90 degrees: (x,y) -> (-y,x) about the
-            // reference. The absolute grid becomes the relative one by adding the location.
+            // reference; by -90 degrees about (0,0), (x,y) -> (y,-x). The absolute grid becomes
+            // the relative one by subtracting the location.
             Grid relative = Row(P(2, 0), Empty, P(1, 3));
-            Grid absolute = Row(P(-8, -20), Empty, P(-9, -17));
+            Grid absolute = Row(P(12, 20), Empty, P(11, 23));
             Vec location = P(10, 20);
             Vec reference = P(0, 0.5);
             Grid unrounded = Row(P(0.5, 2.5), Empty, P(-2.5, 1.5));
@@ -70,44 +71,44 @@ namespace VelreTia.Tests
                     AssertGrid(rounded, result.Item2);
                 }
 
-                // A negative angle also flips the direction flag, so -90 turns the same way as 90.
-                var list = RotateList[c](new List<Grid> { absolute }, true, location, reference, -90);
-                AssertGrid(unrounded, list.Item1[0]);
-                AssertGrid(rounded, list.Item2[0]);
-                list = RotateList[c](new List<Grid> { relative }, false, location, reference, -90);
-                AssertGrid(unrounded, list.Item1[0]);
-                AssertGrid(rounded, list.Item2[0]);
+                var one = RotateOne[c](absolute, true, location, P(0, 0), -90);
+                var list = RotateList[c](new List<Grid> { absolute }, true, location, P(0, 0), -90);
+                foreach (var result in new[] { one, Tuple.Create(list.Item1[0], list.Item2[0]) })
+                {
+                    AssertGrid(Row(P(0, -2), Empty, P(3, -1)), result.Item1);
+                    AssertGrid(Row(P(0, -2), Empty, P(3, -1)), result.Item2);
+                }
             }
         }
 
         [Fact]
-        public void MirrorUsesTheAbsoluteAngleForOneGridAndTheSignedAngleForAList()
+        public void MirrorUsesTheAbsoluteAngleForOneGridAndForAList()
         {
-            // (3,5) about (1,2): at 0 degrees (x,y) -> (x,-y), at 45 (x,y) -> (-y,-x) and at -45
-            // (x,y) -> (y,x), each about the reference.
+            // (3,5) about (1,2): at 0 degrees (x,y) -> (x,-y), and at 45 or -45 (x,y) -> (-y,-x),
+            // each about the reference.
             Grid grid = Row(P(3, 5), Empty);
             Vec reference = P(1, 2);
             for (int c = 0; c < 2; c++)
             {
                 AssertGrid(Row(P(3, -1), Empty), MirrorOne[c](grid, false, P(0, 0), reference, 0).Item2);
-                var one = MirrorOne[c](Row(P(1, 1), Empty), true, P(2, 4), reference, -45);
+                var one = MirrorOne[c](Row(P(5, 9), Empty), true, P(2, 4), reference, -45);
                 AssertGrid(Row(P(-2, 0), Empty), one.Item1);
                 AssertGrid(Row(P(-2, 0), Empty), one.Item2);
                 var list = MirrorList[c](new List<Grid> { grid }, false, P(0, 0), reference, -45);
-                AssertGrid(Row(P(4, 4), Empty), list.Item1[0]);
-                AssertGrid(Row(P(4, 4), Empty), list.Item2[0]);
+                AssertGrid(Row(P(-2, 0), Empty), list.Item1[0]);
+                AssertGrid(Row(P(-2, 0), Empty), list.Item2[0]);
             }
         }
 
         [Fact]
-        public void RelativeAddsTheLocationAndAbsoluteSubtractsItExceptForEmptyCells()
+        public void RelativeSubtractsTheLocationAndAbsoluteAddsItExceptForEmptyCells()
         {
             Grid grid = Row(P(12, 7), Empty, P(-1, 5));
             Vec location = P(10, 5);
-            AssertGrid(Row(P(22, 12), Empty, P(9, 10)), ConcreteOperate.GetRelativeCoordinate(grid, location));
-            AssertGrid(Row(P(22, 12), Empty, P(9, 10)), ConcreteOperate_old.GetRelativeCoordinate(grid, location));
-            AssertGrid(Row(P(2, 2), Empty, P(-11, 0)), ConcreteOperate.GetAbsoluteCoordinate(grid, location));
-            AssertGrid(Row(P(2, 2), Empty, P(-11, 0)), ConcreteOperate_old.GetAbsoluteCoordinate(grid, location));
+            AssertGrid(Row(P(2, 2), Empty, P(-11, 0)), ConcreteOperate.GetRelativeCoordinate(grid, location));
+            AssertGrid(Row(P(2, 2), Empty, P(-11, 0)), ConcreteOperate_old.GetRelativeCoordinate(grid, location));
+            AssertGrid(Row(P(22, 12), Empty, P(9, 10)), ConcreteOperate.GetAbsoluteCoordinate(grid, location));
+            AssertGrid(Row(P(22, 12), Empty, P(9, 10)), ConcreteOperate_old.GetAbsoluteCoordinate(grid, location));
         }
 
         [Fact]
