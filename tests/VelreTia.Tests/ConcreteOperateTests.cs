@@ -73,10 +73,11 @@ namespace VelreTia.Tests
 
                 var one = RotateOne[c](absolute, true, location, P(0, 0), -90);
                 var list = RotateList[c](new List<Grid> { absolute }, true, location, P(0, 0), -90);
+                Grid back = Row(P(0, -2), Empty, P(3, -1));
                 foreach (var result in new[] { one, Tuple.Create(list.Item1[0], list.Item2[0]) })
                 {
-                    AssertGrid(Row(P(0, -2), Empty, P(3, -1)), result.Item1);
-                    AssertGrid(Row(P(0, -2), Empty, P(3, -1)), result.Item2);
+                    AssertGrid(back, result.Item1);
+                    AssertGrid(back, result.Item2);
                 }
             }
         }
