@@ -196,12 +196,11 @@ namespace VelreTia
             // direction flag.
             double m = anticlockwise ? -1 : 1;
             double n = !anticlockwise ? -1 : 1;
-            Vector<double> inputCoordinateAbsolute = inputCoordinate;
             var rotateMatrix = Matrix<double>.Build.DenseOfArray(new double[,] { { Math.Cos(theta), m * Math.Sin(theta)}, { n * Math.Sin(theta), Math.Cos(theta)} });
             // LeftMultiply computes v*M, which is M transposed times v. With m = 1 and n = -1, the
             // point (1,0) about the origin at theta = PI/2 maps to (0,1). The point is shifted to
             // the reference, rotated, then shifted back.
-            return rotateMatrix.LeftMultiply(inputCoordinateAbsolute - rotateReferenceCoordinate) + rotateReferenceCoordinate;
+            return rotateMatrix.LeftMultiply(inputCoordinate - rotateReferenceCoordinate) + rotateReferenceCoordinate;
         }
 
         #endregion
@@ -271,13 +270,12 @@ namespace VelreTia
         /// <returns></returns>
         private static Vector<double> GetMirrorCoordinate(Vector<double> inputCoordinate, Vector<double> mirrorReferenceCoordinate, double theta)
         {
-            Vector<double> inputCoordinateAbsolute = inputCoordinate;
             MatrixBuilder<double> builder = Matrix<double>.Build;
             Matrix<double> matrix1 = builder.DenseOfArray(new double[,] { { Math.Cos(theta), Math.Sin(theta) }, { -Math.Sin(theta), Math.Cos(theta) } });
             Matrix<double> matrix2 = builder.DenseOfArray(new double[,] { { Math.Cos(theta), -Math.Sin(theta) }, { -Math.Sin(theta), -Math.Cos(theta) } });
             // matrix1 * matrix2 works out to [[cos2t, -sin2t], [-sin2t, -cos2t]], a reflection
             // with determinant -1. At t = 0 it maps (x,y) relative to the reference to (x,-y).
-            return (matrix1 * matrix2).LeftMultiply(inputCoordinateAbsolute - mirrorReferenceCoordinate) + mirrorReferenceCoordinate;
+            return (matrix1 * matrix2).LeftMultiply(inputCoordinate - mirrorReferenceCoordinate) + mirrorReferenceCoordinate;
         }
 
         #endregion
