@@ -436,16 +436,16 @@ namespace VelreTia
             try
             {
                 List<Vector<double>[,]> coordinateFormMatrix = new List<Vector<double>[,]>();
-                List<Vector<double>[,]> validRotateCoordinate = new List<Vector<double>[,]>();
+                List<Vector<double>[,]> validMirrorCoordinate = new List<Vector<double>[,]>();
                 for (int i = 0; i < tmpInputData.Count; i++)
                 {
                     // Each grid is transformed twice. The unrounded result goes in the first item
                     // of the tuple, and the rounded result goes in the second.
-                    validRotateCoordinate.Add(GetMirrorCoordinateForMatrix(tmpInputData[i], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
+                    validMirrorCoordinate.Add(GetMirrorCoordinateForMatrix(tmpInputData[i], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
                     coordinateFormMatrix.Add(GetMirrorCoordinateForMatrix2(tmpInputData[i], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
                 }
 
-                return new Tuple<List<Vector<double>[,]>, List<Vector<double>[,]>>(coordinateFormMatrix, validRotateCoordinate);
+                return new Tuple<List<Vector<double>[,]>, List<Vector<double>[,]>>(coordinateFormMatrix, validMirrorCoordinate);
             }
             catch (Exception e)
             {

@@ -363,10 +363,10 @@ namespace VelreTia
             {
                 // Item1 is unrounded and Item2 is rounded, matching the order used by
                 // CoordinateRotate.
-                var temp1 = GetMirrorCoordinateForMatrix2(inputCoordinateRelative, mirrorReferenceCoordinate, Math.Abs(mirrorTheta));
+                var basicMirrorCoordinateInfo = GetMirrorCoordinateForMatrix2(inputCoordinateRelative, mirrorReferenceCoordinate, Math.Abs(mirrorTheta));
 
-                var temp2 = GetMirrorCoordinateForMatrix(inputCoordinateRelative, mirrorReferenceCoordinate, Math.Abs(mirrorTheta));
-                return new Tuple<MCoordinate[,], MCoordinate[,]>(temp1, temp2);
+                var basicMirrorCoordinateInfo2 = GetMirrorCoordinateForMatrix(inputCoordinateRelative, mirrorReferenceCoordinate, Math.Abs(mirrorTheta));
+                return new Tuple<MCoordinate[,], MCoordinate[,]>(basicMirrorCoordinateInfo, basicMirrorCoordinateInfo2);
             }
             catch (Exception ex)
             {
@@ -401,16 +401,16 @@ namespace VelreTia
             }
             try
             {
-                List<MCoordinate[,]> temp1 = new List<MCoordinate[,]>();
-                List<MCoordinate[,]> temp2 = new List<MCoordinate[,]>();
+                List<MCoordinate[,]> basicMirrorCoordinateInfo = new List<MCoordinate[,]>();
+                List<MCoordinate[,]> basicMirrorCoordinateInfo2 = new List<MCoordinate[,]>();
                 for (int dictIndex = 0; dictIndex < inputCoordinateRelative.Count; dictIndex++)
                 {
                     // The absolute value of the angle is passed, as in the single-grid overload, and
                     // each result list keeps the input order.
-                    temp2.Add(GetMirrorCoordinateForMatrix(inputCoordinateRelative[dictIndex], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
-                    temp1.Add(GetMirrorCoordinateForMatrix2(inputCoordinateRelative[dictIndex], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
+                    basicMirrorCoordinateInfo2.Add(GetMirrorCoordinateForMatrix(inputCoordinateRelative[dictIndex], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
+                    basicMirrorCoordinateInfo.Add(GetMirrorCoordinateForMatrix2(inputCoordinateRelative[dictIndex], mirrorReferenceCoordinate, Math.Abs(mirrorTheta)));
                 }
-                return new Tuple<List<MCoordinate[,]>, List<MCoordinate[,]>>(temp1, temp2);
+                return new Tuple<List<MCoordinate[,]>, List<MCoordinate[,]>>(basicMirrorCoordinateInfo, basicMirrorCoordinateInfo2);
             }
             catch (Exception ex)
             {
