@@ -312,23 +312,23 @@ namespace VelreTia
         /// </summary>
         public static MCoordinate[,] GetAbsoluteCoordinate(MCoordinate[,] inputCoordinate, MCoordinate locationCoordinate)
         {
-            MCoordinate[,] relativeRltCoordinate = new MCoordinate[inputCoordinate.GetLength(0), inputCoordinate.GetLength(1)];
+            MCoordinate[,] absoluteRltCoordinate = new MCoordinate[inputCoordinate.GetLength(0), inputCoordinate.GetLength(1)];
             for (int dictIndex = 0; dictIndex < inputCoordinate.GetLength(0); dictIndex++)
             {
                 for (int palceIndex = 0; palceIndex < inputCoordinate.GetLength(1); palceIndex++)
                 {
                     if (inputCoordinate[dictIndex, palceIndex][0].Equals(-1) && inputCoordinate[dictIndex, palceIndex][1].Equals(-1))
                     {
-                        relativeRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex];
+                        absoluteRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex];
                     }
                     else
                     {
                         // Example: the point (2,2) with location (10,5) becomes (12,7).
-                        relativeRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex] + locationCoordinate;
+                        absoluteRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex] + locationCoordinate;
                     }
                 }
             }
-            return relativeRltCoordinate;
+            return absoluteRltCoordinate;
         }
 
         #region 计算CRF数据
