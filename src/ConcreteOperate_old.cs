@@ -288,19 +288,19 @@ namespace VelreTia
             MCoordinate[,] relativeRltCoordinate = new MCoordinate[inputCoordinate.GetLength(0), inputCoordinate.GetLength(1)];
             for (int dictIndex = 0; dictIndex < relativeRltCoordinate.GetLength(0); dictIndex++)
             {
-                for (int palceIndex = 0; palceIndex < relativeRltCoordinate.GetLength(1); palceIndex++)
+                for (int placeIndex = 0; placeIndex < relativeRltCoordinate.GetLength(1); placeIndex++)
                 {
                     // Only a cell whose x and y are both -1 is skipped. A point such as (-1,5) is
                     // shifted.
-                    if (!inputCoordinate[dictIndex, palceIndex][0].Equals(-1) || !inputCoordinate[dictIndex, palceIndex][1].Equals(-1))
+                    if (!inputCoordinate[dictIndex, placeIndex][0].Equals(-1) || !inputCoordinate[dictIndex, placeIndex][1].Equals(-1))
                     {
                         // Subtracts the location from each point, so GetAbsoluteCoordinate, which
                         // adds it, undoes this step for every non-empty cell.
-                        relativeRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex] - locationCoordinate;
+                        relativeRltCoordinate[dictIndex, placeIndex] = inputCoordinate[dictIndex, placeIndex] - locationCoordinate;
                     }
                     else
                     {
-                        relativeRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex];
+                        relativeRltCoordinate[dictIndex, placeIndex] = inputCoordinate[dictIndex, placeIndex];
                     }
                 }
             }
@@ -315,16 +315,16 @@ namespace VelreTia
             MCoordinate[,] absoluteRltCoordinate = new MCoordinate[inputCoordinate.GetLength(0), inputCoordinate.GetLength(1)];
             for (int dictIndex = 0; dictIndex < inputCoordinate.GetLength(0); dictIndex++)
             {
-                for (int palceIndex = 0; palceIndex < inputCoordinate.GetLength(1); palceIndex++)
+                for (int placeIndex = 0; placeIndex < inputCoordinate.GetLength(1); placeIndex++)
                 {
-                    if (inputCoordinate[dictIndex, palceIndex][0].Equals(-1) && inputCoordinate[dictIndex, palceIndex][1].Equals(-1))
+                    if (inputCoordinate[dictIndex, placeIndex][0].Equals(-1) && inputCoordinate[dictIndex, placeIndex][1].Equals(-1))
                     {
-                        absoluteRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex];
+                        absoluteRltCoordinate[dictIndex, placeIndex] = inputCoordinate[dictIndex, placeIndex];
                     }
                     else
                     {
                         // Example: the point (2,2) with location (10,5) becomes (12,7).
-                        absoluteRltCoordinate[dictIndex, palceIndex] = inputCoordinate[dictIndex, palceIndex] + locationCoordinate;
+                        absoluteRltCoordinate[dictIndex, placeIndex] = inputCoordinate[dictIndex, placeIndex] + locationCoordinate;
                     }
                 }
             }
@@ -440,13 +440,13 @@ namespace VelreTia
             // cell sit next to each other.
             for (var dictIndex = 0; dictIndex < verSize; dictIndex++)
             {
-                for (var palceIndex = 0; palceIndex < horSize; palceIndex++)
+                for (var placeIndex = 0; placeIndex < horSize; placeIndex++)
                 {
                     for (var refIndex = 0; refIndex < scannerCoordinateInfo.Count; refIndex++)
                     {
                         int value;
-                        if (scannerCoordinateInfo[refIndex][dictIndex, palceIndex][0] == -1
-                            && scannerCoordinateInfo[refIndex][dictIndex, palceIndex][1] == -1)
+                        if (scannerCoordinateInfo[refIndex][dictIndex, placeIndex][0] == -1
+                            && scannerCoordinateInfo[refIndex][dictIndex, placeIndex][1] == -1)
                         {
                             // Empty cells are written as this fixed marker instead of a pixel
                             // index.
@@ -457,8 +457,8 @@ namespace VelreTia
                             // The value is a row-major pixel index, y * width + x. With a width of
                             // 1920, the point (10,2) gives 3850. Coordinates are truncated toward
                             // zero.
-                            value = (int)(scannerCoordinateInfo[refIndex][dictIndex, palceIndex][1])
-                                * sourceWidthForScanner + (int)(scannerCoordinateInfo[refIndex][dictIndex, palceIndex][0]);
+                            value = (int)(scannerCoordinateInfo[refIndex][dictIndex, placeIndex][1])
+                                * sourceWidthForScanner + (int)(scannerCoordinateInfo[refIndex][dictIndex, placeIndex][0]);
                         }
                         // The bytes are written little-endian, lowest byte first. With 2-byte
                         // entries only the low 16 bits of the value are kept.
